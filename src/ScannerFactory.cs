@@ -75,8 +75,8 @@ namespace Calnelio.PictureScanner
                 return scanner;
             }
 
-            // ImageExtension is not copied, so changing Format alone still names the files ".jpg".
             scanner.Service.Format = service.Format;
+            scanner.Service.ImageExtension = service.ImageExtension;
             scanner.Service.MaxWidth = service.MaxWidth;
             scanner.Service.MaxHeight = service.MaxHeight;
             return scanner;

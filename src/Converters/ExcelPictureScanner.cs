@@ -74,14 +74,14 @@ namespace Calnelio.PictureScanner.Converters
         }
 
         /// <summary>
-        /// The workbook is exported to PDF and rendered by a PdfPictureScanner with the same format
-        /// and size limits. ImageExtension is not copied, so the PDF scanner's ".jpg" default names
-        /// the files.
+        /// The workbook is exported to PDF and rendered by a PdfPictureScanner with the same format,
+        /// file extension and size limits.
         /// </summary>
         private ImageScanResult GetImages(_Workbook workbook, ScannerParameter parameter, CancellationToken token, Action<Exception> logAction)
         {
             var pdfScanner = new PdfPictureScanner();
             pdfScanner.Service.Format = Service.Format;
+            pdfScanner.Service.ImageExtension = Service.ImageExtension;
             pdfScanner.Service.MaxWidth = Service.MaxWidth;
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
             // The temporary file has a fixed name in the target folder, so any temp.pdf already

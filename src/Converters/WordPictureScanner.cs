@@ -71,13 +71,14 @@ namespace Calnelio.PictureScanner.Converters
         }
 
         /// <summary>
-        /// The document goes through a temporary PDF rendered with the same format and size limits;
-        /// ImageExtension is not copied, so the PDF scanner's ".jpg" default applies.
+        /// The document goes through a temporary PDF rendered with the same format, file extension
+        /// and size limits.
         /// </summary>
         private ImageScanResult GetImages(_Document document, ScannerParameter parameter, CancellationToken token, Action<Exception> logAction)
         {
             var pdfScanner = new PdfPictureScanner();
             pdfScanner.Service.Format = Service.Format;
+            pdfScanner.Service.ImageExtension = Service.ImageExtension;
             pdfScanner.Service.MaxWidth = Service.MaxWidth;
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
             // The fixed temp name in the target folder overwrites any temp.pdf already there.
