@@ -22,8 +22,8 @@ namespace Calnelio.PictureScanner.Converters
             IList<ImageInfo> images = new List<ImageInfo>();
             try
             {
-                // GetImages catches and logs its own exceptions, so a failed load gives fewer or
-                // no images with code Success.
+                // A file that can't be loaded fails here; GetImages catches and logs failures
+                // while rendering, so those give fewer images with code Success.
                 images = GetImages(parameter, logAction);
             }
             catch (Exception ex)
@@ -38,9 +38,9 @@ namespace Calnelio.PictureScanner.Converters
         private IList<ImageInfo> GetImages(ScannerParameter parameter, Action<Exception> logAction, float dpiX = 96, float dpiY = 96)
         {
             var imageInfos = new List<ImageInfo>();
+            using var document = PdfDocument.Load(parameter.SourcePath);
             try
             {
-                using var document = PdfDocument.Load(parameter.SourcePath);
                 var preSize = new SizeF();
                 var pageSizes = document.PageSizes;
                 for (var i = 0; i < document.PageCount; i++)
