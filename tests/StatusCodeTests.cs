@@ -80,12 +80,21 @@ namespace Calnelio.PictureScanner.Tests
             Assert.Equal((ActuatingCode.TimeOut, "任务超时"), (result.Code, result.Message));
         }
 
-        [Fact]
-        public async Task ConvertToImagesAsync_ReportsAPdfThatCannotBeLoadedAsPdfComException()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task ConvertToImagesAsync_ReportsAPdfThatCannotBeLoadedOrSavedAsPdfComException(bool loads)
         {
             var folder = NewFolder();
             var source = Path.Combine(folder, "text.pdf");
             File.WriteAllText(source, "not a PDF");
+            if (loads)
+            {
+                // The first page is saved, but a folder takes the second page's name.
+                source = Fixture("two-pages.pdf");
+                Directory.CreateDirectory(Path.Combine(folder, "p1.jpg"));
+            }
+
             var logged = new List<Exception>();
             var result = await ConvertAsync(ScannerFactory.CreatePictureScanner(".pdf"), source, folder, logAction: logged.Add);
             Assert.Equal(ActuatingCode.PdfComException, result.Code);

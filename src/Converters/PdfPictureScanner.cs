@@ -22,8 +22,8 @@ namespace Calnelio.PictureScanner.Converters
             IList<ImageInfo> images = new List<ImageInfo>();
             try
             {
-                // A file that can't be loaded fails here; GetImages catches and logs failures
-                // while rendering, so those give fewer images with code Success.
+                // A file that can't be loaded, or a page that can't be rendered or saved, fails
+                // here.
                 images = GetImages(parameter, logAction);
             }
             catch (Exception ex)
@@ -69,9 +69,11 @@ namespace Calnelio.PictureScanner.Converters
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                logAction?.Invoke(e);
+                // A page that fails fails the whole file: ConvertToImages logs it once and reports
+                // PdfComException.
+                throw;
             }
 
             return imageInfos;
