@@ -59,13 +59,11 @@ namespace Calnelio.PictureScanner.Converters
                 // the caller's token.
                 var tokenSource = new CancellationTokenSource();
                 using var cancellationRegister = token.Register(() => { tokenSource.Cancel(); });
-                // tokenSource.Token can only stop the task before it starts; ConvertToImages
-                // receives the caller's token, so cancelling tokenSource does not stop work
-                // already running.
-                var openTask = Task.Run(() => ConvertToImages(parameter, token, logAction), tokenSource.Token);
+                // ConvertToImages receives tokenSource.Token too, so cancelling it on timeout stops
+                // work already running at its next cancellation check.
+                var openTask = Task.Run(() => ConvertToImages(parameter, tokenSource.Token, logAction), tokenSource.Token);
                 // The delay is bound to the caller's token, and cancelling it ends the delay
-                // early. WhenAny does not throw, so an unfinished conversion then reports TimeOut,
-                // not TaskCanceled.
+                // early; an unfinished conversion then reports TaskCanceled, not TimeOut.
                 var delayTask = Task.Delay(TimeSpan.FromSeconds(AnalyzeTimeout), token);
                 await Task.WhenAny(openTask, delayTask);
                 if (openTask.IsCompleted)
@@ -80,6 +78,7 @@ namespace Calnelio.PictureScanner.Converters
                     task.Exception?.Handle(exception => exception is TaskCanceledException);
                 }, TaskContinuationOptions.OnlyOnCanceled);
                 tokenSource.Cancel();
+                token.ThrowIfCancellationRequested();
                 return new ImageScanResult(ActuatingCode.TimeOut);
             }
             catch (OperationCanceledException ex)
