@@ -84,9 +84,9 @@ namespace Calnelio.PictureScanner.Converters
             pdfScanner.Service.ImageExtension = Service.ImageExtension;
             pdfScanner.Service.MaxWidth = Service.MaxWidth;
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
-            // The temporary file has a fixed name in the target folder, so any temp.pdf already
-            // there is overwritten.
-            var tempPdf = Path.Combine(parameter.TargetFolder, "temp.pdf");
+            // Each conversion has its own temporary file in the target folder, so conversions into
+            // one folder don't overwrite each other's.
+            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}.pdf");
             workbook.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, tempPdf, XlFixedFormatQuality.xlQualityStandard, MsoTriState.msoFalse, MsoTriState.msoTrue);
             // This blocks on the nested call, which runs its own file checks and timeout; its Code
             // becomes the Excel result.

@@ -81,8 +81,9 @@ namespace Calnelio.PictureScanner.Converters
             pdfScanner.Service.ImageExtension = Service.ImageExtension;
             pdfScanner.Service.MaxWidth = Service.MaxWidth;
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
-            // The fixed temp name in the target folder overwrites any temp.pdf already there.
-            var tempPdf = Path.Combine(parameter.TargetFolder, "temp.pdf");
+            // Each conversion has its own temporary file in the target folder, so conversions into
+            // one folder don't overwrite each other's.
+            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}.pdf");
             document.ExportAsFixedFormat(tempPdf, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint);
             var scanResult = pdfScanner.ConvertToImagesAsync(new ScannerParameter
             {
