@@ -87,12 +87,15 @@ namespace Calnelio.PictureScanner.Tests
         {
             var folder = NewFolder();
             var source = Path.Combine(folder, "text.pdf");
-            File.WriteAllText(source, "not a PDF");
             if (loads)
             {
                 // The first page is saved, but a folder takes the second page's name.
                 source = Fixture("two-pages.pdf");
                 Directory.CreateDirectory(Path.Combine(folder, "p1.jpg"));
+            }
+            else
+            {
+                File.WriteAllText(source, "not a PDF");
             }
 
             var logged = new List<Exception>();
