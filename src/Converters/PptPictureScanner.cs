@@ -87,13 +87,13 @@ namespace Calnelio.PictureScanner.Converters
             var slides = presentation.Slides;
             var count = slides.Count;
             // The Slides collection is 1-based, so file names start at prefix plus 1.
-            for (var sliderIndex = 1; sliderIndex <= count; sliderIndex++)
+            for (var slideIndex = 1; slideIndex <= count; slideIndex++)
             {
                 // Cancellation is checked per slide, so a cancelled run keeps the files already
                 // exported.
                 token.ThrowIfCancellationRequested();
-                var slide = slides[sliderIndex];
-                var imagePath = Path.Combine(parameter.TargetFolder, $"{parameter.TargetFilePrefix}{sliderIndex}{Service.ImageExtension}");
+                var slide = slides[slideIndex];
+                var imagePath = Path.Combine(parameter.TargetFolder, $"{parameter.TargetFilePrefix}{slideIndex}{Service.ImageExtension}");
                 // Every slide is exported at the one size fitted from the page setup.
                 slide.Export(imagePath, Service.ImageExtension, imageSize.Width, imageSize.Height);
                 // Only files present after export are listed; a slide that wrote no file is left
