@@ -38,7 +38,6 @@ namespace Calnelio.PictureScanner.Converters
         /// <inheritdoc />
         public async Task<ImageScanResult> ConvertToImagesAsync(ScannerParameter parameter, CancellationToken token, Action<Exception> logAction)
         {
-            var sourcePath = parameter.SourcePath;
             // The folder is checked before the source file, so when both are missing the result is
             // FolderNotFound.
             if (!Directory.Exists(parameter.TargetFolder))
@@ -46,7 +45,7 @@ namespace Calnelio.PictureScanner.Converters
                 return new ImageScanResult(ActuatingCode.FolderNotFound);
             }
 
-            var code = CheckFile(sourcePath);
+            var code = CheckFile(parameter.SourcePath);
             if (code != ActuatingCode.Success)
             {
                 return new ImageScanResult(code);
