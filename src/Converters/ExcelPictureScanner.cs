@@ -86,7 +86,7 @@ namespace Calnelio.PictureScanner.Converters
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
             // Each conversion has its own temporary file in the target folder, so conversions into
             // one folder don't overwrite each other's.
-            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}.pdf");
+            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}{CustomTexts.PdfExtension}");
             workbook.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, tempPdf, XlFixedFormatQuality.xlQualityStandard, MsoTriState.msoFalse, MsoTriState.msoTrue);
             // This blocks on the nested call, which runs its own file checks and timeout; its Code
             // becomes the Excel result.

@@ -83,7 +83,7 @@ namespace Calnelio.PictureScanner.Converters
             pdfScanner.Service.MaxHeight = Service.MaxHeight;
             // Each conversion has its own temporary file in the target folder, so conversions into
             // one folder don't overwrite each other's.
-            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}.pdf");
+            var tempPdf = Path.Combine(parameter.TargetFolder, $"temp-{Guid.NewGuid():N}{CustomTexts.PdfExtension}");
             document.ExportAsFixedFormat(tempPdf, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint);
             var scanResult = pdfScanner.ConvertToImagesAsync(new ScannerParameter
             {
